@@ -73,6 +73,19 @@ namespace DllPluginViewMan
         private CommonMenuControlLib.CommonUpperViewMenu PluginUpperMenu;
         private Rensato.Ssm.Ui.Controls.ChromeTabControl PluginTab;
 
+        public PluginViewForm()
+        {
+            InitializeComponent();
+            m_nManType = MAN_TYPE.PLUGIN_VIEW_MAN;
+
+            this.FormClosing += PluginViewForm_FormClosing;
+            PluginUpperMenu.ControlEvent += PluginUpperMenu_ControlEvent;
+            PluginUpperMenu.UiLockEvent += PluginUpperMenu_UiLockEvent;
+            CommonMenu.PluginList.MouseClick += OnPluginClick;
+            CommonMenu.PluginList.DoubleClick += OnPluginDoubleClick;
+            CommonMenu.DeviceTreeDrag += OnDeviceTreeDrag;
+        }
+
         [DllImport("user32.dll", EntryPoint = "SetWindowText")]
         public static extern bool SetWindowText(IntPtr hWnd, string lpString);
 
@@ -933,6 +946,29 @@ namespace DllPluginViewMan
             }
         }
 
+        /// <summary>
+        /// Shows the camera on the extension's rendering control: a renderer is made there, the stream
+        /// is opened as the overload above opens it, and the renderer is kept under the same media id.
+        /// </summary>
+        public uint ShowVideo(IntPtr pRenderingControl, Guid cameraId, bool isHighProfile, string pluginPath)
+        {
+            try
+            {
+                D2dSwapRender render = new D2dSwapRender(pRenderingControl, cameraId);
+                uint mediaId = ShowVideo(cameraId, isHighProfile, pluginPath);
+                m_dicRenderers.Add(mediaId, new KeyValuePair<string, D2dSwapRender>(pluginPath, render));
+
+                return mediaId;
+            }
+            catch (Exception e)
+            {
+                LogManager.OutputDebugString(1, SUB_LOG_TYPE.EXCEPTION, "[PLUGINMAN]Exception in show Video");
+                LogManager.OutputDebugString(1, SUB_LOG_TYPE.EXCEPTION, e.Message);
+                LogManager.OutputDebugString(1, SUB_LOG_TYPE.EXCEPTION, e.StackTrace);
+                return 0;
+            }
+        }
+
         public override int OnMedia(MediaObj medObj)
         {
             if (this.Disposing || this.IsDisposed)
@@ -1085,7 +1121,7 @@ namespace DllPluginViewMan
 
         public override int RequestEx(ref RequestObj ReqObj, MAN_TYPE nDestManType)
         {
-            IManager.IManInput pInInfo = null;
+            CommonLib.IManager.IManInput pInInfo = null;
             // Returns -1 without sending when there is no input link for the target manager. The
             // sender is pushed onto the request before it is forwarded.
             if ((pInInfo = this.GetInput(nDestManType)) == null)
