@@ -4,6 +4,9 @@ using Xunit;
 
 namespace ViewerTests
 {
+    /// <summary>
+    /// The viewer as the console starts it: device tree, upper menu, and closing.
+    /// </summary>
     public class StartTests
     {
         [Fact]
@@ -13,7 +16,62 @@ namespace ViewerTests
             {
                 TreeView tree = viewer.Find<TreeView>("DeviceTree");
                 Assert.Equal(new[] { "Head office", "Warehouse" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(new[] { "Lobby PTZ", "Entrance", "Server room", "Door contact", "Siren" },
+                    tree.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
                 Assert.Contains("request GET_DEVICE_TREE_LIST 11 units", viewer.Requests);
+            }
+        }
+
+        [Fact]
+        public void LoginButtonFirstOpensLoginFormThenLogsOutAndClearsTree()
+        {
+            using (Viewer viewer = new Viewer())
+            {
+                Button button = viewer.Find<Button>("LogOut");
+                Label loginId = viewer.Find<Label>("Login_ID");
+                TreeView tree = viewer.Find<TreeView>("DeviceTree");
+
+                button.PerformClick();
+                Assert.Equal("request LOGINFORM", viewer.Requests.Last());
+                Assert.True(loginId.Visible);
+                Assert.NotEmpty(tree.Nodes);
+
+                button.PerformClick();
+                Assert.Equal("request LOGOUT", viewer.Requests.Last());
+                Assert.Equal("로그인", button.Text);
+                Assert.False(loginId.Visible);
+                Assert.Empty(tree.Nodes);
+
+                button.PerformClick();
+                Assert.Equal("request LOGINFORM", viewer.Requests.Last());
+            }
+        }
+
+        [Fact]
+        public void LockButtonSendsUiLock()
+        {
+            using (Viewer viewer = new Viewer())
+            {
+                viewer.Find<Button>("UiLock").PerformClick();
+                Assert.Equal("request UPPER_ML_UI_LOCK", viewer.Requests.Last());
+            }
+        }
+
+        [Fact]
+        public void ClosingAsksToHideViewerAndStopsPluginsBeforeWindowGoes()
+        {
+            using (Viewer viewer = new Viewer())
+            {
+                string plugin = viewer.Form.m_pluginManager.GetPluginPaths().Single();
+                viewer.Form.StartPlugin(plugin);
+                Assert.True(viewer.Form.m_pluginManager.IsPluginActive(plugin));
+
+                viewer.Form.Close();
+
+                Assert.True(viewer.Form.IsDisposed);
+                Assert.Equal("request SHOW_VIEWER MISMATCH_PLUGIN_VWR show=False", viewer.Requests.Last());
+                Assert.False(viewer.Form.m_pluginManager.IsPluginActive(plugin));
+                Assert.Empty(viewer.Form.m_lstInput);
             }
         }
     }

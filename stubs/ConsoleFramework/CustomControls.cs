@@ -15,7 +15,7 @@ namespace CommonCustomControlLib
     public class DockingCustomForm : BaseFormMan
     {
         protected Panel FormHeader = new Panel() { Name = "FormHeader" };
-        protected Panel FormBody = new Panel() { Name = "FormBody", Dock = DockStyle.Fill };
+        protected Panel FormBody = new Panel() { Name = "FormBody" };
         protected Button CloseButton = new Button() { Name = "CloseButton", Size = new Size(19, 19) };
         protected Button MaximizeButton = new Button() { Name = "MaximizeButton", Size = new Size(19, 19) };
         protected Button RestoreButton = new Button() { Name = "RestoreButton", Size = new Size(19, 19), Visible = false };
@@ -59,6 +59,15 @@ namespace CommonCustomControlLib
         {
             get { return SizeGripStyle == SizeGripStyle.Show; }
             set { SizeGripStyle = value ? SizeGripStyle.Show : SizeGripStyle.Hide; }
+        }
+
+        /// <summary>
+        /// The body fills what the header leaves.
+        /// </summary>
+        protected override void OnLayout(LayoutEventArgs levent)
+        {
+            base.OnLayout(levent);
+            FormBody.SetBounds(0, FormHeader.Bottom, ClientSize.Width, ClientSize.Height - FormHeader.Bottom);
         }
 
         protected override void OnSizeChanged(EventArgs e)

@@ -109,7 +109,7 @@ namespace CommonMenuControlLib
 {
     public class CommonUpperViewMenu : UserControl
     {
-        public Button LogOut = new Button() { Name = "LogOut", Text = "로그아웃", Dock = DockStyle.Right, Width = 80 };
+        public Button LogOut = new Button() { Name = "LogOut", Text = "Logout", Dock = DockStyle.Right, Width = 80 };
         public Label Login_ID = new Label() { Name = "Login_ID", Text = "admin", Dock = DockStyle.Right, Width = 100, TextAlign = ContentAlignment.MiddleRight };
         public Button UiLock = new Button() { Name = "UiLock", Text = "Lock", Dock = DockStyle.Right, Width = 60 };
 
