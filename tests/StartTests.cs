@@ -16,9 +16,9 @@ namespace ViewerTests
             {
                 TreeView tree = viewer.Find<TreeView>("DeviceTree");
                 Assert.Equal(new[] { "Head office", "Warehouse" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
-                Assert.Equal(new[] { "Lobby PTZ", "Entrance", "Server room", "Door contact", "Siren" },
-                    tree.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
-                Assert.Contains("request GET_DEVICE_TREE_LIST 11 units", viewer.Requests);
+                Assert.Equal(new[] { "Lobby PTZ", "Entrance", "Server room", "Parking gate", "Door contact", "Siren" },
+                    tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "NVR Head office").Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Contains("request GET_DEVICE_TREE_LIST 13 units", viewer.Requests);
             }
         }
 

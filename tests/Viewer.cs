@@ -4,7 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using System.Drawing;
+using System.Reflection;
+using CommonCustomControlLib;
 using CommonLib.Channels;
+using CommonModuleLib;
 using ConsoleHost;
 using DllPluginViewMan;
 using Stw.Ssm.Core.Runtime.ExtensionManager;
@@ -35,6 +39,64 @@ namespace ViewerTests
         public T Find<T>(string name) where T : Control
         {
             return (T)Form.Controls.Find(name, true).Single();
+        }
+
+        public DataListViewEx PluginList { get { return Find<DataListViewEx>("PluginList"); } }
+
+        public TabControl Tabs { get { return Find<TabControl>("PluginTabs"); } }
+
+        public string SamplePluginPath { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins", "SamplePlugin.dll"); } }
+
+        /// <summary>
+        /// Raises one of a control's input events as the user's mouse would.
+        /// </summary>
+        public static void Raise(Control control, string method, EventArgs args)
+        {
+            control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { args.GetType() }, null)
+                .Invoke(control, new object[] { args });
+            Pump();
+        }
+
+        public void DoubleClickPlugin()
+        {
+            Rectangle row = PluginList.GetRowDisplayRectangle(0, false);
+            Raise(PluginList, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, row.X + 5, row.Y + 5, 0));
+            Raise(PluginList, "OnDoubleClick", EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Right-clicks the plug-in's row; returns the context menu it opens, or null.
+        /// </summary>
+        public ContextMenuStrip RightClickPlugin()
+        {
+            Rectangle row = PluginList.GetRowDisplayRectangle(0, false);
+            MouseEventArgs click = new MouseEventArgs(MouseButtons.Right, 1, row.X + 5, row.Y + 5, 0);
+            Raise(PluginList, "OnMouseDown", click);
+            Raise(PluginList, "OnMouseClick", click);
+            return Find<MenuComponent>("m_commonMenu").ShownContext;
+        }
+
+        public static void Click(ToolStripItem item)
+        {
+            Raise(item.Owner, "OnItemClicked", new ToolStripItemClickedEventArgs(item));
+        }
+
+        /// <summary>
+        /// Does what the user does in the setup popup once it opens.
+        /// </summary>
+        public static void OnPopup(Action<ConfigurationPopup> action)
+        {
+            var timer = new System.Windows.Forms.Timer() { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                ConfigurationPopup popup = Application.OpenForms.OfType<ConfigurationPopup>().FirstOrDefault();
+                if (popup != null && popup.Visible)
+                {
+                    timer.Dispose();
+                    action(popup);
+                }
+            };
+            timer.Start();
         }
 
         /// <summary>

@@ -98,8 +98,14 @@ namespace CommonModuleLib
             return PluginList.HitTest(x, y).RowIndex;
         }
 
+        /// <summary>
+        /// The context menu shown last on the list.
+        /// </summary>
+        public ContextMenuStrip ShownContext { get; private set; }
+
         public void ShowContext(ContextMenuStrip menu, int x, int y)
         {
+            ShownContext = menu;
             menu.Show(PluginList, new Point(x, y));
         }
     }

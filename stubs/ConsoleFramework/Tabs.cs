@@ -40,7 +40,7 @@ namespace Rensato.Ssm.Ui.Controls
     {
         private int m_nLastItemId = 0;
 
-        public readonly TabControl TabControl = new TabControl() { Dock = DockStyle.Fill };
+        public readonly TabControl TabControl = new TabControl() { Name = "PluginTabs", Dock = DockStyle.Fill };
 
         public ChromeTabControl()
         {

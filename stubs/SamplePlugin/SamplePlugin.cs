@@ -24,14 +24,14 @@ namespace SamplePlugin
         [Import]
         private ExtensionMediaService m_mediaService = null;
 
-        public readonly Label SettingsLabel = new Label() { Dock = DockStyle.Top, Height = 20 };
-        public readonly TextBox UnitsBox = new TextBox() { Dock = DockStyle.Left, Width = 380, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
-        public readonly Label DroppedLabel = new Label() { Dock = DockStyle.Top, Height = 20, Text = "Drop a unit here" };
-        public readonly ComboBox CameraBox = new ComboBox() { Width = 160, DropDownStyle = ComboBoxStyle.DropDownList };
-        public readonly CheckBox LocalTimeBox = new CheckBox() { Text = "Local time", AutoSize = true };
-        public readonly Label StatusLabel = new Label() { Dock = DockStyle.Top, Height = 20 };
-        public readonly Panel VideoPanel = new Panel() { Dock = DockStyle.Fill, BorderStyle = BorderStyle.FixedSingle };
-        public readonly PictureBox ThumbnailBox = new PictureBox() { Dock = DockStyle.Right, Width = 170 };
+        public readonly Label SettingsLabel = new Label() { Name = "SettingsLabel", Dock = DockStyle.Top, Height = 20 };
+        public readonly TextBox UnitsBox = new TextBox() { Name = "UnitsBox", Dock = DockStyle.Left, Width = 380, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
+        public readonly Label DroppedLabel = new Label() { Name = "DroppedLabel", Dock = DockStyle.Top, Height = 20, Text = "Drop a unit here" };
+        public readonly ComboBox CameraBox = new ComboBox() { Name = "CameraBox", Width = 160, DropDownStyle = ComboBoxStyle.DropDownList };
+        public readonly CheckBox LocalTimeBox = new CheckBox() { Name = "LocalTimeBox", Text = "Local time", AutoSize = true };
+        public readonly Label StatusLabel = new Label() { Name = "StatusLabel", Dock = DockStyle.Top, Height = 20 };
+        public readonly Panel VideoPanel = new Panel() { Name = "VideoPanel", Dock = DockStyle.Fill, BorderStyle = BorderStyle.FixedSingle };
+        public readonly PictureBox ThumbnailBox = new PictureBox() { Name = "ThumbnailBox", Dock = DockStyle.Right, Width = 170 };
 
         private uint m_nMediaId = 0;
         private long m_nFrames = 0;
@@ -72,7 +72,7 @@ namespace SamplePlugin
 
         private void AddButton(FlowLayoutPanel buttons, string text, Action action)
         {
-            Button button = new Button() { Text = text, AutoSize = true };
+            Button button = new Button() { Name = text, Text = text, AutoSize = true };
             button.Click += (s, e) =>
             {
                 try
