@@ -57,6 +57,19 @@ namespace ViewerTests
             Pump();
         }
 
+        /// <summary>
+        /// In the open sample plug-in: chooses the camera, then clicks the button.
+        /// </summary>
+        public void Click(string camera, string button)
+        {
+            ComboBox cameras = Find<ComboBox>("CameraBox");
+            cameras.SelectedItem = cameras.Items.Cast<Stw.Ssm.Common.Types.Units.SsmUnit>().Single(unit => unit.Name == camera);
+            Find<Button>(button).PerformClick();
+            Pump();
+        }
+
+        public string Status { get { return Find<Label>("StatusLabel").Text; } }
+
         public void DoubleClickPlugin()
         {
             Rectangle row = PluginList.GetRowDisplayRectangle(0, false);
@@ -117,6 +130,16 @@ namespace ViewerTests
             if (until != null)
             {
                 throw new TimeoutException();
+            }
+        }
+
+        public static void Wait(int ms)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(ms);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
             }
         }
 

@@ -26,7 +26,7 @@ namespace DllPluginViewMan.FrameworkImpl
         /// </summary>
         private IDictionary<CommonLib.RES_CODE, Stw.Ssm.Common.Types.RES_CODE> resCodeMapping = new Dictionary<CommonLib.RES_CODE, Stw.Ssm.Common.Types.RES_CODE>()
         {
-            {CommonLib.RES_CODE.RESPONSE_SUCCESS, Stw.Ssm.Common.Types.RES_CODE.RESPONSE_SUCCESS},
+            {CommonLib.RES_CODE.RES_SUCCESS, Stw.Ssm.Common.Types.RES_CODE.RESPONSE_SUCCESS},
             {CommonLib.RES_CODE.WARNING_WRONG_USER_INFO, Stw.Ssm.Common.Types.RES_CODE.WRONG_USER_INFO},
             {CommonLib.RES_CODE.WARNING_INVALID_USER, Stw.Ssm.Common.Types.RES_CODE.INVALID_USER},
             {CommonLib.RES_CODE.WARNING_CANNOT_LOGIN, Stw.Ssm.Common.Types.RES_CODE.CANNOT_LOGIN},

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using CommonLib;
+using CommonLib.Channels;
 using CommonLib.Control;
 
 namespace Rensato.Ssm.Ui.Controls
@@ -138,21 +139,30 @@ namespace Direct2DScreen
             TextAlign = ContentAlignment.MiddleCenter;
             BackColor = Color.Black;
             ForeColor = Color.White;
-            Text = "Rendering camera " + camUid;
+            Text = "Rendering camera " + CameraName;
             Control.FromHandle(pRenderingControl).Controls.Add(this);
+        }
+
+        private string CameraName
+        {
+            get
+            {
+                BaseUnit unit = DataCenter.GetInstance().GetChannel(nCamUID);
+                return unit == null ? nCamUID.ToString() : unit.Name;
+            }
         }
 
         public int OnResponse(RequestObj ResObj)
         {
             MediaReq req = ResObj.m_lstData.Count > 0 ? ResObj.m_lstData[0] as MediaReq : null;
-            Text = "Rendering camera " + nCamUID + Environment.NewLine + ResObj.m_nCommand + " " + ResObj.m_nResCode +
+            Text = "Rendering camera " + CameraName + Environment.NewLine + ResObj.m_nCommand + " " + ResObj.m_nResCode +
                 (req != null ? " (media " + req.m_nMediaID + ")" : "");
             return 0;
         }
 
         public void MediaClose()
         {
-            Text = "Closed camera " + nCamUID;
+            Text = "Closed camera " + CameraName;
         }
 
         public void Release()

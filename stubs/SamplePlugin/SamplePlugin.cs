@@ -30,6 +30,7 @@ namespace SamplePlugin
         public readonly ComboBox CameraBox = new ComboBox() { Name = "CameraBox", Width = 160, DropDownStyle = ComboBoxStyle.DropDownList };
         public readonly CheckBox LocalTimeBox = new CheckBox() { Name = "LocalTimeBox", Text = "Local time", AutoSize = true };
         public readonly Label StatusLabel = new Label() { Name = "StatusLabel", Dock = DockStyle.Top, Height = 20 };
+        public readonly Label FramesLabel = new Label() { Name = "FramesLabel", Dock = DockStyle.Top, Height = 20 };
         public readonly Panel VideoPanel = new Panel() { Name = "VideoPanel", Dock = DockStyle.Fill, BorderStyle = BorderStyle.FixedSingle };
         public readonly PictureBox ThumbnailBox = new PictureBox() { Name = "ThumbnailBox", Dock = DockStyle.Right, Width = 170 };
 
@@ -53,6 +54,7 @@ namespace SamplePlugin
             Controls.Add(VideoPanel);
             Controls.Add(ThumbnailBox);
             Controls.Add(UnitsBox);
+            Controls.Add(FramesLabel);
             Controls.Add(StatusLabel);
             Controls.Add(DroppedLabel);
             Controls.Add(buttons);
@@ -155,7 +157,7 @@ namespace SamplePlugin
             long bytes = Interlocked.Add(ref m_nBytes, data.Length);
             if (IsHandleCreated)
             {
-                BeginInvoke((Action)(() => StatusLabel.Text = "Frames: " + frames + ", bytes: " + bytes));
+                BeginInvoke((Action)(() => FramesLabel.Text = "Frames: " + frames + ", bytes: " + bytes));
             }
         }
     }
