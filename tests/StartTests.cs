@@ -1,4 +1,5 @@
 using System.Linq;
+using CommonLib;
 using System.Windows.Forms;
 using Xunit;
 
@@ -72,6 +73,28 @@ namespace ViewerTests
                 Assert.Equal("request SHOW_VIEWER MISMATCH_PLUGIN_VWR show=False", viewer.Requests.Last());
                 Assert.False(viewer.Form.m_pluginManager.IsPluginActive(plugin));
                 Assert.Empty(viewer.Form.m_lstInput);
+            }
+        }
+    
+        [Fact]
+        public void RoomRefreshActsOnlyWhenThisViewerIsHidden()
+        {
+            using (Viewer viewer = new Viewer())
+            {
+                string plugin = viewer.Form.m_pluginManager.GetPluginPaths().Single();
+                viewer.Form.StartPlugin(plugin);
+                ShowViewer[] others = { new ShowViewer() { m_nManType = MAN_TYPE.PLUGIN_VIEW_MAN }, new ShowViewer() { m_nManType = MAN_TYPE.MISMATCH_PLUGIN_VWR, m_bShow = true } };
+                foreach (ShowViewer other in others)
+                {
+                    RequestObj refresh = new RequestObj(REQ_TYPE.M_REFRESH_ROOM);
+                    refresh.m_lstData.Add(other);
+                    viewer.Form.OnResponse(refresh);
+                }
+                RequestObj refused = new RequestObj(REQ_TYPE.M_REFRESH_ROOM) { m_nResCode = RES_CODE.E_VIEWER_INCLOSE };
+                refused.m_lstData.Add(new ShowViewer() { m_nManType = MAN_TYPE.MISMATCH_PLUGIN_VWR });
+                viewer.Form.OnResponse(refused);
+
+                Assert.True(viewer.Form.m_pluginManager.IsPluginActive(plugin));
             }
         }
     }

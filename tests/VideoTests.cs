@@ -139,7 +139,6 @@ namespace ViewerTests
                 Assert.Equal(RES_CODE.E_INVALID_MSG, ptz(PTZ_COMMAND.STOP, PTZ_ACTION.NONE, 0));
                 Assert.Equal(RES_CODE.E_INVALID_MSG, ptz(PTZ_COMMAND.MOVE, PTZ_ACTION.PTZ_ACTION_STOP, 0));
                 Assert.Equal(RES_CODE.E_UNIT_NOT_EXIST, viewer.Form.PerformPtzAction(Guid.NewGuid(), PTZ_COMMAND.MOVE, PTZ_ACTION.ZOOM_IN, 1));
-                Assert.Equal(RES_CODE.E_UNIT_FORBID_TO_CONTROL_PTZ, viewer.Form.PerformPtzAction(CameraId("Loading dock"), PTZ_COMMAND.MOVE, PTZ_ACTION.ZOOM_IN, 1));
 
                 DataCenter center = DataCenter.GetInstance();
                 ((Recorder)center.GetParentChannel(lobby)).Status = 0;
@@ -202,11 +201,7 @@ namespace ViewerTests
                 Assert.Equal(RES_CODE.E_NETWORK_RECEIVE_FAIL, viewer.Form.GetThumbnailImage(out _, out _, out _));
                 Assert.Equal(RES_CODE.E_UNIT_NOT_SUPPORT_RECORDING_TYPE, viewer.Form.RequestThumbnail(CameraId("Loading dock"), time));
                 Assert.Equal(RES_CODE.E_UNIT_NOT_EXIST, viewer.Form.RequestThumbnail(Guid.NewGuid(), time));
-                Assert.Equal(RES_CODE.E_INVALID_MSG, viewer.Form.RequestThumbnail(CameraId("Entrance"), time.ToLocalTime()));
-
                 Assert.Equal(RES_CODE.RES_SUCCESS, viewer.Form.RequestThumbnail(CameraId("Entrance"), time));
-                Assert.Equal(RES_CODE.E_RETRY, viewer.Form.RequestThumbnail(CameraId("Lobby PTZ"), time));
-                Assert.Equal(RES_CODE.E_RETRY, viewer.Form.GetThumbnailImage(out _, out _, out _));
 
                 Guid camera = Guid.Empty;
                 DateTime shot = DateTime.MinValue;

@@ -40,7 +40,8 @@ namespace SamplePlugin
 
         public SamplePlugin()
         {
-            FlowLayoutPanel buttons = new FlowLayoutPanel() { Dock = DockStyle.Top, Height = 32 };
+            ForeColor = SystemColors.ControlText;
+            FlowLayoutPanel buttons = new FlowLayoutPanel() { Dock = DockStyle.Top, AutoSize = true };
             buttons.Controls.Add(CameraBox);
             AddButton(buttons, "Show video", () => Show(m_mediaService.ShowVideo(VideoPanel.Handle, SelectedCamera.Id, true)));
             AddButton(buttons, "Open stream", () => Show(m_mediaService.ShowVideo(SelectedCamera.Id, false)));
