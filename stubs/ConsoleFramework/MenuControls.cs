@@ -17,7 +17,6 @@ namespace CommonModuleLib
         /// </summary>
         private const int MIN_LIST_ROWS = 8;
 
-        private readonly MAN_TYPE m_nManType;
         public readonly TreeView DeviceTree = new TreeView() { Dock = DockStyle.Fill, Name = "DeviceTree" };
         public readonly DataListViewEx PluginList = new DataListViewEx() { Dock = DockStyle.Bottom, Height = 200, Name = "PluginList" };
 
@@ -28,7 +27,6 @@ namespace CommonModuleLib
 
         public MenuComponent(MAN_TYPE nManType)
         {
-            m_nManType = nManType;
             Dock = DockStyle.Fill;
             DeviceTree.ItemDrag += (s, e) =>
             {

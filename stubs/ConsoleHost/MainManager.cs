@@ -12,6 +12,7 @@ using CommonLib.Channels;
 using CommonLib.Control;
 using CommonLib.IManager;
 using DllPluginViewMan;
+using LogLib;
 
 namespace ConsoleHost
 {
@@ -140,7 +141,15 @@ namespace ConsoleHost
             {
                 MediaObj medObj = new MediaObj() { m_nMediaID = mediaId, m_btData = new byte[FRAME_BYTES] };
                 BitConverter.GetBytes(frame).CopyTo(medObj.m_btData, 0);
-                requestor.OnMedia(medObj);
+                try
+                {
+                    requestor.OnMedia(medObj);
+                }
+                catch (Exception e)
+                {
+                    // The viewer's failure to take one frame does not end the console's stream.
+                    LogManager.OutputDebugString(1, SUB_LOG_TYPE.EXCEPTION, "[ConsoleHost] frame " + frame + ": " + e.Message);
+                }
                 Thread.Sleep(FRAME_INTERVAL_MS);
             }
         }
@@ -155,7 +164,7 @@ namespace ConsoleHost
             using (MemoryStream stream = new MemoryStream())
             {
                 byte[] id = thumbnail.Uuid.ToByteArray();
-                g.Clear(Color.FromArgb(id[15], id[14], id[13]));
+                g.Clear(Color.FromArgb(64 + id[15] % 128, 64 + id[14] % 128, 64 + id[13] % 128));
                 DateTime time = CommUtil.ConvertTimeTToDateTime(thumbnail.m_nUTC, DateTimeKind.Utc);
                 g.DrawString(CameraName(thumbnail.Uuid) + "\n" + time.ToString("u"), SystemFonts.DefaultFont, Brushes.White, 4, 4);
                 image.Save(stream, ImageFormat.Png);
