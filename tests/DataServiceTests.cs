@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel.Composition.Hosting;
-using System.IO;
 using System.Linq;
 using CommonLib.Channels;
-using ConsoleHost;
 using DllPluginViewMan.FrameworkImpl;
 using Stw.Ssm.Runtime.Util.ModelAdapters;
 using Stw.Ssm.Sdk.Extension.Services;
@@ -21,7 +19,7 @@ namespace ViewerTests
 
         private static ConsoleDataService Compose(bool withCenter = true)
         {
-            UnitsFile.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "units.txt"), DataCenter.GetInstance());
+            Viewer.LoadUnits();
             CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(ConsoleDataService), typeof(ModelAdapter)));
             ConsoleDataService service = (ConsoleDataService)container.GetExportedValue<ExtensionDataService>();
             if (withCenter)

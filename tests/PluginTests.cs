@@ -25,11 +25,6 @@ namespace ViewerTests
             viewer.Form.m_pluginRegistry.UpdatePluginMeta(meta);
         }
 
-        private static T Field<T>(Form form, string name) where T : Control
-        {
-            return (T)form.Controls.Find(name, true).Single();
-        }
-
         [Fact]
         public void DoubleClickOpensListedPluginInOneTabWithStoredSettings()
         {
@@ -62,8 +57,8 @@ namespace ViewerTests
                 Viewer.OnPopup(popup =>
                 {
                     shownId = popup.GetIdValue();
-                    Field<TextBox>(popup, "m_txtID").Text = "typed";
-                    Field<Button>(popup, "m_btnCancel").PerformClick();
+                    Viewer.Find<TextBox>(popup, "m_txtID").Text = "typed";
+                    Viewer.Find<Button>(popup, "m_btnCancel").PerformClick();
                 });
                 Viewer.Click(setup);
                 Assert.Equal("operator", shownId);
@@ -71,9 +66,9 @@ namespace ViewerTests
 
                 Viewer.OnPopup(popup =>
                 {
-                    Field<TextBox>(popup, "m_txtID").Text = "typed";
-                    Field<TextBox>(popup, "m_txtPort").Text = "80a81";
-                    Field<Button>(popup, "m_btnOK").PerformClick();
+                    Viewer.Find<TextBox>(popup, "m_txtID").Text = "typed";
+                    Viewer.Find<TextBox>(popup, "m_txtPort").Text = "80a81";
+                    Viewer.Find<Button>(popup, "m_btnOK").PerformClick();
                 });
                 Viewer.Click(viewer.RightClickPlugin().Items[0]);
                 PluginRegistry saved = new PluginRegistry();

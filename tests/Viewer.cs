@@ -28,7 +28,7 @@ namespace ViewerTests
                 File.Delete(PluginRegistry.FilePath);
             }
             Console.SetOut(TextWriter.Synchronized(m_output));
-            UnitsFile.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "units.txt"), DataCenter.GetInstance());
+            LoadUnits();
             Form = Program.Start();
             Form.Show();
             Pump();
@@ -36,9 +36,22 @@ namespace ViewerTests
 
         public string[] Requests { get { return m_output.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(line => line.Trim()).ToArray(); } }
 
+        /// <summary>
+        /// Fills the console's data center from the sample units file, as the host does at its start.
+        /// </summary>
+        public static void LoadUnits()
+        {
+            UnitsFile.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "units.txt"), DataCenter.GetInstance());
+        }
+
         public T Find<T>(string name) where T : Control
         {
-            return (T)Form.Controls.Find(name, true).Single();
+            return Find<T>(Form, name);
+        }
+
+        public static T Find<T>(Control root, string name) where T : Control
+        {
+            return (T)root.Controls.Find(name, true).Single();
         }
 
         public DataListViewEx PluginList { get { return Find<DataListViewEx>("PluginList"); } }
