@@ -31,7 +31,7 @@ namespace ViewerTests
             LoadUnits();
             Form = Program.Start();
             Form.Show();
-            Pump();
+            Wait();
         }
 
         public string[] Requests { get { return m_output.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(line => line.Trim()).ToArray(); } }
@@ -67,7 +67,7 @@ namespace ViewerTests
         {
             control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { args.GetType() }, null)
                 .Invoke(control, new object[] { args });
-            Pump();
+            Wait();
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace ViewerTests
             ComboBox cameras = Find<ComboBox>("CameraBox");
             cameras.SelectedItem = cameras.Items.Cast<Stw.Ssm.Common.Types.Units.SsmUnit>().Single(unit => unit.Name == camera);
             Find<Button>(button).PerformClick();
-            Pump();
+            Wait();
         }
 
         public string Status { get { return Find<Label>("StatusLabel").Text; } }
@@ -126,34 +126,32 @@ namespace ViewerTests
         }
 
         /// <summary>
-        /// Runs the window's messages until the condition holds (or for a moment when there is none).
+        /// Runs the window's messages until the condition holds; fails after the timeout.
         /// </summary>
-        public static void Pump(Func<bool> until = null, int timeoutMs = 5000)
+        public static void Pump(Func<bool> until, int timeoutMs = 5000)
         {
-            DateTime end = DateTime.Now.AddMilliseconds(until == null ? 100 : timeoutMs);
-            do
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!until())
             {
-                Application.DoEvents();
-                if (until != null && until())
+                if (DateTime.Now >= end)
                 {
-                    return;
+                    throw new TimeoutException();
                 }
-                Thread.Sleep(10);
-            } while (DateTime.Now < end);
-            if (until != null)
-            {
-                throw new TimeoutException();
+                Wait(10);
             }
         }
 
-        public static void Wait(int ms)
+        /// <summary>
+        /// Runs the window's messages for a while.
+        /// </summary>
+        public static void Wait(int ms = 100)
         {
             DateTime end = DateTime.Now.AddMilliseconds(ms);
-            while (DateTime.Now < end)
+            do
             {
                 Application.DoEvents();
                 Thread.Sleep(10);
-            }
+            } while (DateTime.Now < end);
         }
 
         public void Dispose()
@@ -161,7 +159,7 @@ namespace ViewerTests
             if (!Form.IsDisposed)
             {
                 Form.Close();
-                Pump();
+                Wait();
             }
             Console.SetOut(m_stdout);
         }
