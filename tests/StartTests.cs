@@ -20,6 +20,7 @@ namespace ViewerTests
                 Assert.Equal(new[] { "Lobby PTZ", "Entrance", "Server room", "Parking gate", "Door contact", "Siren" },
                     tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "NVR Head office").Nodes.Cast<TreeNode>().Select(n => n.Text));
                 Assert.Contains("request GET_DEVICE_TREE_LIST 13 units", viewer.Requests);
+                Assert.Equal(251, viewer.Find<SplitContainer>("m_treePluginSplitter").SplitterDistance);
             }
         }
 

@@ -99,6 +99,26 @@ namespace ViewerTests
                 Stops(viewer).OrderBy(line => line.Substring(line.Length - 1)));
         }
 
+        [Fact]
+        public void MaskOfCameraReachesEveryRendererOfThatCameraAndNoOther()
+        {
+            using (Viewer viewer = OpenPlugin())
+            {
+                Panel panel = viewer.Find<Panel>("VideoPanel");
+                viewer.Click(TwoCameras[1], "Show video");
+                D2dSwapRender other = panel.Controls.OfType<D2dSwapRender>().Single();
+                Viewer.Pump(() => other.Text.EndsWith("mask of camera " + TwoCameras[1]));
+
+                viewer.Click(TwoCameras[0], "Show video");
+                viewer.Click(TwoCameras[0], "Show video");
+                D2dSwapRender[] renders = panel.Controls.OfType<D2dSwapRender>().Where(render => render != other).ToArray();
+                Viewer.Pump(() => viewer.Requests.Count(line => line == "mask camera=" + TwoCameras[0]) == 2 &&
+                    renders.All(render => render.Text.EndsWith("mask of camera " + TwoCameras[0])));
+                Viewer.Wait(300);
+                Assert.EndsWith("mask of camera " + TwoCameras[1], other.Text);
+            }
+        }
+
         private static string[] Stops(Viewer viewer)
         {
             const string STOP = "request EVENT_STREAM_STOP ";

@@ -70,6 +70,15 @@ namespace CommonCustomControlLib
             FormBody.SetBounds(0, FormHeader.Bottom, ClientSize.Width, ClientSize.Height - FormHeader.Bottom);
         }
 
+        /// <summary>
+        /// The body is laid out before the form's own start-up code sizes what it holds.
+        /// </summary>
+        protected override void OnCreateControl()
+        {
+            PerformLayout();
+            base.OnCreateControl();
+        }
+
         protected override void OnSizeChanged(EventArgs e)
         {
             base.OnSizeChanged(e);

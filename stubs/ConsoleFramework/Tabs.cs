@@ -126,16 +126,19 @@ namespace Direct2DScreen
 {
     /// <summary>
     /// Plain stand-in for the renderer: a label on the extension's rendering control that names the
-    /// camera and what its stream answered. It draws no video.
+    /// camera, what its stream answered and its mask. It draws no video; renderers on one control stack.
     /// </summary>
     public class D2dSwapRender : Label
     {
         public Guid nCamUID;
+        private string m_strAnswer = "";
+        private string m_strMask = "";
 
         public D2dSwapRender(IntPtr pRenderingControl, Guid camUid)
         {
             nCamUID = camUid;
-            Dock = DockStyle.Fill;
+            Dock = DockStyle.Top;
+            Height = 64;
             TextAlign = ContentAlignment.MiddleCenter;
             BackColor = Color.Black;
             ForeColor = Color.White;
@@ -143,20 +146,30 @@ namespace Direct2DScreen
             Control.FromHandle(pRenderingControl).Controls.Add(this);
         }
 
-        private string CameraName
+        private string CameraName { get { return CameraNameOf(nCamUID); } }
+
+        private static string CameraNameOf(Guid uuid)
         {
-            get
-            {
-                BaseUnit unit = DataCenter.GetInstance().GetChannel(nCamUID);
-                return unit == null ? nCamUID.ToString() : unit.Name;
-            }
+            BaseUnit unit = DataCenter.GetInstance().GetChannel(uuid);
+            return unit == null ? uuid.ToString() : unit.Name;
         }
 
+        /// <summary>
+        /// Shows the stream's answer and, beside it, the camera's mask.
+        /// </summary>
         public int OnResponse(RequestObj ResObj)
         {
-            MediaReq req = ResObj.m_lstData.Count > 0 ? ResObj.m_lstData[0] as MediaReq : null;
-            Text = "Rendering camera " + CameraName + Environment.NewLine + ResObj.m_nCommand + " " + ResObj.m_nResCode +
-                (req != null ? " (media " + req.m_nMediaID + ")" : "");
+            object data = ResObj.m_lstData.Count > 0 ? ResObj.m_lstData[0] : null;
+            if (data is CameraMask)
+            {
+                m_strMask = "mask of camera " + CameraNameOf(((CameraMask)data).Uuid);
+            }
+            else
+            {
+                m_strAnswer = ResObj.m_nCommand + " " + ResObj.m_nResCode +
+                    (data is MediaReq ? " (media " + ((MediaReq)data).m_nMediaID + ")" : "");
+            }
+            Text = "Rendering camera " + CameraName + Environment.NewLine + m_strAnswer + Environment.NewLine + m_strMask;
             return 0;
         }
 

@@ -137,6 +137,16 @@ namespace ConsoleHost
             Thread.Sleep(ANSWER_DELAY_MS);
             ResObj.m_nResCode = RES_CODE.RES_SUCCESS;
             requestor.OnResponse(ResObj);
+
+            // A stream that is served is followed by its camera's mask.
+            Guid camera;
+            if (m_dicStreams.TryGetValue(mediaId, out camera))
+            {
+                RequestObj maskObj = new RequestObj(REQ_TYPE.GET_CHANNEL_MASK) { m_nResCode = RES_CODE.RES_SUCCESS };
+                maskObj.m_lstData.Add(new CameraMask() { Uuid = camera });
+                Console.WriteLine("mask " + CameraName(camera));
+                requestor.OnResponse(maskObj);
+            }
             for (int frame = 0; m_dicStreams.ContainsKey(mediaId); frame++)
             {
                 MediaObj medObj = new MediaObj() { m_nMediaID = mediaId, m_btData = new byte[FRAME_BYTES] };
