@@ -78,13 +78,13 @@ namespace DllPluginViewMan
         private CustomIPInputBoxEx m_txtIp;
 
         /// <summary>
-        /// The parent decides placement in Load. Its screen is captured here, before
-        /// InitializeComponent, so Load can center the dialog on that monitor.
+        /// The parent decides placement in Load. Its screen, or the primary screen without a parent, is
+        /// captured here, before InitializeComponent, so Load can center the dialog on that monitor.
         /// </summary>
         public ConfigurationPopup(Form parentForm)
         {
             m_ParentForm = parentForm;         
-            this.ParentScreeen = Screen.FromControl(parentForm);
+            this.ParentScreeen = parentForm != null ? Screen.FromControl(parentForm) : Screen.PrimaryScreen;
             InitializeComponent();
 
             // The title-bar close button is hidden, so OK and Cancel are the buttons that set a

@@ -242,7 +242,7 @@ namespace DllPluginViewMan
                                                           * 1.WA_ACTIVE: 키보드에 의해 활성화
                                                           * 2.WA_CLICKACTIVE:마우스에 의해 활성화
                                                           */
-                    if ((int)m.WParam == 0)
+                    if (((int)m.WParam & 0xFFFF) == 0)
                     {
                         if (IntPtr.Zero != m.LParam)    // 비활성화 
                         {
@@ -263,7 +263,7 @@ namespace DllPluginViewMan
                             }
                         }
                     }
-                    else if ((int)m.WParam == 1 || (int)m.WParam == 2)
+                    else if (((int)m.WParam & 0xFFFF) == 1 || ((int)m.WParam & 0xFFFF) == 2)
                     {
                         SetFormHeaderImage(true);
                     }
@@ -363,6 +363,7 @@ namespace DllPluginViewMan
                 contextMenu.Tag = pluginPath;
                 contextMenu.Items.Add(startMenu);
                 contextMenu.ItemClicked += PluginList_ItemClicked;
+                contextMenu.Closed += (s, e) => BeginInvoke(new Action(contextMenu.Dispose));
                 CommonMenu.ShowContext(contextMenu, args.X, args.Y);
             }         
         }
@@ -410,14 +411,17 @@ namespace DllPluginViewMan
 
             
 
-            // The saved record is rebuilt from the popup values plus the old Path and
-            // RegisteredDate. TabOrder and Selected are not copied, so they keep the
+            // The saved record is rebuilt from the popup values plus the path and the old
+            // RegisteredDate, if any. TabOrder and Selected are not copied, so they keep the
             // PluginMetadata defaults.
             if (popup.ShowDialog() == DialogResult.OK)
             {
                 PluginMetadata newPluginMetadata = new PluginMetadata();
-                newPluginMetadata.Path = pluginMetadata.Path;
-                newPluginMetadata.RegisteredDate = pluginMetadata.RegisteredDate;
+                newPluginMetadata.Path = pluginPath;
+                if (pluginMetadata != null)
+                {
+                    newPluginMetadata.RegisteredDate = pluginMetadata.RegisteredDate;
+                }
                 newPluginMetadata.ID = popup.GetIdValue();
                 newPluginMetadata.Password = popup.GetPasswordValue();
                 newPluginMetadata.IP = popup.GetIpValue();
@@ -426,6 +430,7 @@ namespace DllPluginViewMan
 
                 m_pluginRegistry.UpdatePluginMeta(newPluginMetadata);
             }
+            popup.Dispose();
         }
 
         private void OnPluginDoubleClick(object sender, EventArgs args)
@@ -620,20 +625,21 @@ namespace DllPluginViewMan
                     Res_ShowViewer(resObj);
                     break;
                 case REQ_TYPE.LOGOUT:
-                    PluginUpperMenu.Login_ID.Visible = false;
-                    PluginUpperMenu.LogOut.Text = "로그인";
-
                     // The menu update is marshalled to the UI thread when the response arrives off
-                    // it. The two lines above touch controls directly either way.
+                    // it.
                     if (this.InvokeRequired)
                     {
                         this.Invoke(new Action<RequestObj>((res) =>
                         {
+                            PluginUpperMenu.Login_ID.Visible = false;
+                            PluginUpperMenu.LogOut.Text = "로그인";
                             CommonMenu.OnResponse(res);
                         }), resObj);
                     }
                     else
                     {
+                        PluginUpperMenu.Login_ID.Visible = false;
+                        PluginUpperMenu.LogOut.Text = "로그인";
                         CommonMenu.OnResponse(resObj);
                     }
                     
@@ -872,13 +878,6 @@ namespace DllPluginViewMan
             }
             else
             {
-                // Stop commands are refused with E_INVALID_MSG, so this entry point can only start
-                // a movement or a preset.
-                if (command == CommonLib.PTZ_COMMAND.STOP || action == CommonLib.PTZ_ACTION.PTZ_ACTION_STOP)
-                {
-                    return CommonLib.RES_CODE.E_INVALID_MSG;
-                }
-
                 CommonLib.Control.PtzCtrl ptz_ctrl = new CommonLib.Control.PtzCtrl();
                 ptz_ctrl.ParentUuid = rec.Uuid;
                 ptz_ctrl.Uuid = cameraId;

@@ -66,6 +66,12 @@ namespace ViewerTests
 
             Assert.Equal(new[] { "Server room" }, service.GetCameras().Select(camera => camera.Name));
             Assert.Equal(new[] { "Server room" }, service.GetCamerasBySite(HeadOffice).Select(camera => camera.Name));
+
+            Guid group = center.UserGroupUuid;
+            center.UserGroupUuid = Guid.Empty;
+            Assert.Empty(service.GetCameras());
+            center.UserGroupUuid = group;
+            Assert.Equal(new[] { "Server room" }, service.GetCameras().Select(camera => camera.Name));
         }
     }
 }

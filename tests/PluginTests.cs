@@ -78,6 +78,12 @@ namespace ViewerTests
 
                 viewer.DoubleClickPlugin();
                 Assert.False(viewer.RightClickPlugin().Items[0].Enabled);
+
+                using (ConfigurationPopup withoutParent = new ConfigurationPopup(null))
+                {
+                    withoutParent.Show();
+                    Assert.True(withoutParent.Visible);
+                }
             }
         }
     

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading;
 using CommonLib;
 using System.Windows.Forms;
 using Xunit;
@@ -46,6 +48,28 @@ namespace ViewerTests
 
                 button.PerformClick();
                 Assert.Equal("request LOGINFORM", viewer.Requests.Last());
+
+                // The console may answer a logout on another thread.
+                loginId.Visible = true;
+                Exception offThread = null;
+                bool checkedBefore = Control.CheckForIllegalCrossThreadCalls;
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try
+                {
+                    Thread answer = new Thread(() =>
+                    {
+                        try { viewer.Form.OnResponse(new RequestObj(REQ_TYPE.LOGOUT)); }
+                        catch (Exception ex) { offThread = ex; }
+                    });
+                    answer.Start();
+                    Viewer.Pump(() => !answer.IsAlive);
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = checkedBefore;
+                }
+                Assert.Null(offThread);
+                Assert.False(loginId.Visible);
             }
         }
 

@@ -3,10 +3,12 @@ using System.Linq;
 using System.Windows.Forms;
 using CommonLib.Channels;
 using Direct2DScreen;
+using DllPluginViewMan.FrameworkImpl;
 using Xunit;
 using RES_CODE = CommonLib.RES_CODE;
 using PTZ_COMMAND = CommonLib.PTZ_COMMAND;
 using PTZ_ACTION = CommonLib.PTZ_ACTION;
+using Sdk = Stw.Ssm.Common.Types;
 
 namespace ViewerTests
 {
@@ -153,11 +155,18 @@ namespace ViewerTests
                 Assert.EndsWith("action=MOVE_DOWNLEFT speed=5", viewer.Requests.Last());
                 Assert.Equal(RES_CODE.RES_SUCCESS, ptz(PTZ_COMMAND.PRESET, PTZ_ACTION.PRESET, 3));
                 Assert.EndsWith("action=PRESET preset=3", viewer.Requests.Last());
+                Assert.Equal(RES_CODE.RES_SUCCESS, ptz(PTZ_COMMAND.STOP, PTZ_ACTION.NONE, 0));
+                Assert.EndsWith("command=STOP action=NONE speed=0", viewer.Requests.Last());
+                Assert.Equal(RES_CODE.RES_SUCCESS, ptz(PTZ_COMMAND.MOVE, PTZ_ACTION.PTZ_ACTION_STOP, 0));
+                Assert.EndsWith("action=PTZ_ACTION_STOP speed=0", viewer.Requests.Last());
+
+                ConsoleMediaService media = new ConsoleMediaService();
+                media.SetPluginViewForm(viewer.Form);
+                Assert.Equal(Sdk.RES_CODE.RESPONSE_SUCCESS, media.PerformPtzAction(lobby, Sdk.PTZ_COMMAND.MOTION, Sdk.PTZ_ACTION.MOVE_UP, 0));
+                Assert.EndsWith("command=MOTION action=MOVE_UP speed=0", viewer.Requests.Last());
                 int sent = viewer.Requests.Length;
 
                 Assert.Equal(RES_CODE.E_INVALID_MSG, ptz(PTZ_COMMAND.PRESET, PTZ_ACTION.PRESET, -1));
-                Assert.Equal(RES_CODE.E_INVALID_MSG, ptz(PTZ_COMMAND.STOP, PTZ_ACTION.NONE, 0));
-                Assert.Equal(RES_CODE.E_INVALID_MSG, ptz(PTZ_COMMAND.MOVE, PTZ_ACTION.PTZ_ACTION_STOP, 0));
                 Assert.Equal(RES_CODE.E_UNIT_NOT_EXIST, viewer.Form.PerformPtzAction(Guid.NewGuid(), PTZ_COMMAND.MOVE, PTZ_ACTION.ZOOM_IN, 1));
 
                 DataCenter center = DataCenter.GetInstance();

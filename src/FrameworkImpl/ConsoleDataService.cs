@@ -367,9 +367,9 @@ namespace DllPluginViewMan.FrameworkImpl
                 return false;
             }
 
-            // On the first call the group is adopted as is, so the change check below does not
-            // fire.
-            if (this.userGroupID == System.Guid.Empty)
+            // On the first call, before any cache is built, the group is adopted as is, so the
+            // change check below does not fire.
+            if (this.userGroupID == System.Guid.Empty && this.assignedCamera == null)
             {
                 this.userGroupID = unitCenter.UserGroupUuid;
             }
@@ -407,7 +407,7 @@ namespace DllPluginViewMan.FrameworkImpl
         }
 
         /// <summary>
-        /// Guid.Empty marks "no group seen yet".
+        /// Guid.Empty with no cache marks "no group seen yet".
         /// </summary>
         private System.Guid userGroupID = System.Guid.Empty;
 

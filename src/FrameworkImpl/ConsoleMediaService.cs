@@ -52,6 +52,13 @@ namespace DllPluginViewMan.FrameworkImpl
         private Dictionary<Stw.Ssm.Common.Types.PTZ_ACTION, CommonLib.PTZ_ACTION> ptzActionMapping = new Dictionary<Stw.Ssm.Common.Types.PTZ_ACTION, CommonLib.PTZ_ACTION>()
         {
             {Stw.Ssm.Common.Types.PTZ_ACTION.NONE, CommonLib.PTZ_ACTION.NONE},
+            {Stw.Ssm.Common.Types.PTZ_ACTION.MOVE_UP, CommonLib.PTZ_ACTION.MOVE_UP},
+            {Stw.Ssm.Common.Types.PTZ_ACTION.MOVE_DOWN, CommonLib.PTZ_ACTION.MOVE_DOWN},
+            {Stw.Ssm.Common.Types.PTZ_ACTION.MOVE_LEFT, CommonLib.PTZ_ACTION.MOVE_LEFT},
+            {Stw.Ssm.Common.Types.PTZ_ACTION.MOVE_RIGHT, CommonLib.PTZ_ACTION.MOVE_RIGHT},
+            {Stw.Ssm.Common.Types.PTZ_ACTION.MOVE_UPLEFT, CommonLib.PTZ_ACTION.MOVE_UPLEFT},
+            {Stw.Ssm.Common.Types.PTZ_ACTION.MOVE_UPRIGHT, CommonLib.PTZ_ACTION.MOVE_UPRIGHT},
+            {Stw.Ssm.Common.Types.PTZ_ACTION.MOVE_DOWNRIGHT, CommonLib.PTZ_ACTION.MOVE_DOWNRIGHT},
             {Stw.Ssm.Common.Types.PTZ_ACTION.MOVE_DOWNLEFT, CommonLib.PTZ_ACTION.MOVE_DOWNLEFT},
             {Stw.Ssm.Common.Types.PTZ_ACTION.MOVE_ABLOLUTE, CommonLib.PTZ_ACTION.MOVE_ABSOLUTE},
             {Stw.Ssm.Common.Types.PTZ_ACTION.ZOOM_OUT, CommonLib.PTZ_ACTION.ZOOM_OUT},
