@@ -43,7 +43,7 @@ namespace DllPluginViewMan
         private CustomTextButtonEx m_btnOK;
         
         /// <summary>
-        /// Cancle 버튼
+        /// Cancel 버튼
         /// </summary>
         private CustomTextButtonEx m_btnCancel;
         
@@ -68,7 +68,7 @@ namespace DllPluginViewMan
         private Label m_lblCustomizedData;
 
         /// <summary>
-        /// Customzing Text 값
+        /// Customizing Text 값
         /// </summary>
         private CustomTextBoxEx m_txtCustomizingText;
 
@@ -121,7 +121,7 @@ namespace DllPluginViewMan
         #endregion
 
         /// <summary>
-        /// 폼의 TiteBar Text를 설정함
+        /// 폼의 TitleBar Text를 설정함
         /// </summary>
         /// <param name="header"></param>
         public void SetHeaderText(string header)
@@ -197,11 +197,10 @@ namespace DllPluginViewMan
         /// <summary>
         /// 이름 값 설정
         /// </summary>
-        /// <param name="bookmarkName"></param>
-        public void SetIdValue(string bookmarkName)
+        /// <param name="id"></param>
+        public void SetIdValue(string id)
         {
-            // Despite the parameter name, this fills the ID box.
-            m_txtID.Text = bookmarkName;
+            m_txtID.Text = id;
         }
 
         /// <summary>
@@ -282,7 +281,7 @@ namespace DllPluginViewMan
         }
 
         /// <summary>
-        /// Customzing Text 값을 얻어옴
+        /// Customizing Text 값을 얻어옴
         /// </summary>
         /// <returns></returns>
         public string GetCustomizingTextValue()
@@ -296,7 +295,7 @@ namespace DllPluginViewMan
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void BookmarkPopUp_Load(object sender, EventArgs e)
+        private void ConfigurationPopup_Load(object sender, EventArgs e)
         {
             // With no parent, center the dialog on the monitor captured in the constructor.
             if (m_ParentForm == null)
@@ -317,7 +316,7 @@ namespace DllPluginViewMan
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void BookmarkPopUp_Paint(object sender, PaintEventArgs e)
+        private void ConfigurationPopup_Paint(object sender, PaintEventArgs e)
         {
             // Two 1-pixel lines, darker over lighter, draw an etched rule 10 px in from each side.
             // With Height 340 they land on rows 299 and 300, just above the buttons at y 306.
@@ -567,7 +566,7 @@ namespace DllPluginViewMan
             this.m_txtCustomizingText.UpperCaseOnly = false;
             this.m_txtCustomizingText.UseSystemPasswordChar = false;
             // 
-            // BookmarkPopUp
+            // ConfigurationPopup
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(7F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -586,8 +585,8 @@ namespace DllPluginViewMan
             this.Controls.Add(this.m_lblID);
             this.Name = "ConfigurationPopup";
             this.Text = "BookmarkPopup";
-            this.Load += new System.EventHandler(this.BookmarkPopUp_Load);
-            this.Paint += new System.Windows.Forms.PaintEventHandler(this.BookmarkPopUp_Paint);
+            this.Load += new System.EventHandler(this.ConfigurationPopup_Load);
+            this.Paint += new System.Windows.Forms.PaintEventHandler(this.ConfigurationPopup_Paint);
             this.Controls.SetChildIndex(this.m_lblID, 0);
             this.Controls.SetChildIndex(this.m_lblPassword, 0);
             this.Controls.SetChildIndex(this.m_lblIP, 0);
