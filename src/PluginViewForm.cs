@@ -40,7 +40,7 @@ namespace DllPluginViewMan
         private Stw.Ssm.Runtime.Util.Composition.Composer m_composer = null;
 
         [System.ComponentModel.Composition.Import]
-        private Stw.Ssm.Sdk.Extension.Services.ExtensionDataService m_consoleUnitCenter = null;
+        private Stw.Ssm.Sdk.Extension.Services.ExtensionDataService m_consoleDataService = null;
 
         [System.ComponentModel.Composition.Import]
         private Stw.Ssm.Sdk.Extension.Services.ExtensionMediaService m_consoleMediaService = null;
@@ -318,9 +318,7 @@ namespace DllPluginViewMan
 
         private void OnPluginClick(object sender, MouseEventArgs args)
         {
-            // The comparison is grouped as (Button == Right) == false, so every button except the
-            // right one leaves here.
-            if (args.Button == MouseButtons.Right == false)
+            if (args.Button != MouseButtons.Right)
             {
                 return;
             }
@@ -338,7 +336,7 @@ namespace DllPluginViewMan
 
             string pluginPath = view.SelectedRows[0].Tag as string;
             // "Empty_Cells" marks filler rows in the list, which have no plugin behind them.
-            if (pluginPath == null || pluginPath.ToString() == "Empty_Cells")
+            if (pluginPath == null || pluginPath == "Empty_Cells")
             {
                 return;
             }
@@ -349,19 +347,19 @@ namespace DllPluginViewMan
             {
                 ContextMenuStrip contextMenu = new ContextMenuStrip();
 
-                ToolStripMenuItem startMenu = new ToolStripMenuItem();
-                startMenu.Text = Language.GetInstance().GetText("IDS_CMS_SETUP");
+                ToolStripMenuItem setupMenu = new ToolStripMenuItem();
+                setupMenu.Text = Language.GetInstance().GetText("IDS_CMS_SETUP");
                 // Settings can only be edited while the plugin is not running, so the item is
                 // shown but disabled for an active plugin.
                 if (m_pluginManager.IsPluginActive(pluginPath))
                 {
-                    startMenu.Enabled = false;
+                    setupMenu.Enabled = false;
                 }
 
                 // The plugin path travels in the menu's Tag, because the click handler has no
                 // other link back to the row.
                 contextMenu.Tag = pluginPath;
-                contextMenu.Items.Add(startMenu);
+                contextMenu.Items.Add(setupMenu);
                 contextMenu.ItemClicked += PluginList_ItemClicked;
                 contextMenu.Closed += (s, e) => BeginInvoke(new Action(contextMenu.Dispose));
                 CommonMenu.ShowContext(contextMenu, args.X, args.Y);
@@ -370,13 +368,13 @@ namespace DllPluginViewMan
 
         private void PluginList_ItemClicked(object sender, ToolStripItemClickedEventArgs args)
         {
-            ContextMenuStrip parentItem = sender as ContextMenuStrip;
-            if (parentItem == null)
+            ContextMenuStrip contextMenu = sender as ContextMenuStrip;
+            if (contextMenu == null)
             {
                 return;
             }
 
-            string pluginPath = parentItem.Tag as string;
+            string pluginPath = contextMenu.Tag as string;
             if (pluginPath == null || pluginPath == string.Empty)
             {
                 return;
@@ -447,7 +445,7 @@ namespace DllPluginViewMan
             }
 
             string pluginPath = view.SelectedRows[0].Tag as string;
-            if (pluginPath == null || pluginPath.ToString() == "Empty_Cells")
+            if (pluginPath == null || pluginPath == "Empty_Cells")
             {
                 return;
             }
@@ -843,9 +841,9 @@ namespace DllPluginViewMan
         {
             // Wiring happens only when the imported service is the console implementation. Any
             // other implementation is left as it is.
-            if (m_consoleUnitCenter != null && m_consoleUnitCenter is ConsoleDataService)
+            if (m_consoleDataService != null && m_consoleDataService is ConsoleDataService)
             {
-                (m_consoleUnitCenter as ConsoleDataService).SetUnitCenter(m_dataCenter);
+                (m_consoleDataService as ConsoleDataService).SetUnitCenter(m_dataCenter);
             }
         }
 
@@ -885,7 +883,7 @@ namespace DllPluginViewMan
                 ptz_ctrl.m_nAction = action;
                 if (command == CommonLib.PTZ_COMMAND.MOVE)
                 {
-                    ptz_ctrl.m_nSpeed = (int)param;
+                    ptz_ctrl.m_nSpeed = param;
                 }
                 else if (command == CommonLib.PTZ_COMMAND.PRESET)
                 {
@@ -1191,7 +1189,7 @@ namespace DllPluginViewMan
             }
 
             cameraID = this.ThumbnailImage.Uuid;
-            thumbnailTime = CommUtil.ConvertTimeTToDateTime((long)this.ThumbnailImage.m_nUTC, DateTimeKind.Utc);
+            thumbnailTime = CommUtil.ConvertTimeTToDateTime(this.ThumbnailImage.m_nUTC, DateTimeKind.Utc);
             thumbnailImage = this.ThumbnailImage.m_btImage;
 
             return RES_CODE.RES_SUCCESS;

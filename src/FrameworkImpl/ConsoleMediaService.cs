@@ -18,7 +18,7 @@ namespace DllPluginViewMan.FrameworkImpl
     /// </summary>
     public class ConsoleMediaService : Stw.Ssm.Sdk.Extension.Services.ExtensionMediaService
     {
-        private PluginViewForm pluginViewform;
+        private PluginViewForm pluginViewForm;
 
         /// <summary>
         /// Only these seven console result codes translate. The indexer throws KeyNotFoundException
@@ -74,9 +74,9 @@ namespace DllPluginViewMan.FrameworkImpl
             {Stw.Ssm.Common.Types.PTZ_ACTION.IRIS_OPEN, CommonLib.PTZ_ACTION.IRIS_OPEN}
         };
 
-        public void SetPluginViewForm(PluginViewForm pluginViewform)
+        public void SetPluginViewForm(PluginViewForm pluginViewForm)
         {
-            this.pluginViewform = pluginViewform;
+            this.pluginViewForm = pluginViewForm;
         }
 
         /// <summary>
@@ -86,30 +86,30 @@ namespace DllPluginViewMan.FrameworkImpl
         public override uint ShowVideo(System.IntPtr pRenderingControl, System.Guid cameraId, bool isHighProfile)
         {
             // Returns the form's media id unchanged; it is not translated like the result codes.
-            return pluginViewform.ShowVideo(pRenderingControl, cameraId, isHighProfile, System.Reflection.Assembly.GetCallingAssembly().Location);
+            return pluginViewForm.ShowVideo(pRenderingControl, cameraId, isHighProfile, System.Reflection.Assembly.GetCallingAssembly().Location);
         }
 
         public override uint ShowVideo(Guid cameraId, bool isHighProfile)
         {
-            return pluginViewform.ShowVideo(cameraId, isHighProfile, System.Reflection.Assembly.GetCallingAssembly().Location);
+            return pluginViewForm.ShowVideo(cameraId, isHighProfile, System.Reflection.Assembly.GetCallingAssembly().Location);
         }
 
         public override Stw.Ssm.Common.Types.RES_CODE CloseVideo(uint mediaId)
         {
-            return resCodeMapping[pluginViewform.CloseVideo(mediaId)];
+            return resCodeMapping[pluginViewForm.CloseVideo(mediaId)];
         }
 
         public override Stw.Ssm.Common.Types.RES_CODE PerformPtzAction(Guid cameraId, Stw.Ssm.Common.Types.PTZ_COMMAND command, Stw.Ssm.Common.Types.PTZ_ACTION action, int param)
         {
             // The command and action are translated first, so an untranslatable value fails before
             // any PTZ request is sent.
-            return resCodeMapping[pluginViewform.PerformPtzAction(cameraId, ptzCommandMapping[command],
+            return resCodeMapping[pluginViewForm.PerformPtzAction(cameraId, ptzCommandMapping[command],
                 ptzActionMapping[action], param)];
         }
 
         public override Stw.Ssm.Common.Types.RES_CODE RequestThumbnail(Guid cameraID, DateTime thumbnailTime)
         {
-            return resCodeMapping[pluginViewform.RequestThumbnail(cameraID, thumbnailTime)];
+            return resCodeMapping[pluginViewForm.RequestThumbnail(cameraID, thumbnailTime)];
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace DllPluginViewMan.FrameworkImpl
         /// </summary>
         public override Stw.Ssm.Common.Types.RES_CODE GetThumbnailImage(out Guid cameraID, out DateTime thumbnailTime, out byte[] thumbnailImage)
         {
-            return resCodeMapping[pluginViewform.GetThumbnailImage(out cameraID, out thumbnailTime, out thumbnailImage)];
+            return resCodeMapping[pluginViewForm.GetThumbnailImage(out cameraID, out thumbnailTime, out thumbnailImage)];
         }
     }
 }
