@@ -625,20 +625,19 @@ namespace DllPluginViewMan
                 case REQ_TYPE.LOGOUT:
                     // The menu update is marshalled to the UI thread when the response arrives off
                     // it.
-                    if (this.InvokeRequired)
-                    {
-                        this.Invoke(new Action<RequestObj>((res) =>
-                        {
-                            PluginUpperMenu.Login_ID.Visible = false;
-                            PluginUpperMenu.LogOut.Text = "로그인";
-                            CommonMenu.OnResponse(res);
-                        }), resObj);
-                    }
-                    else
+                    Action<RequestObj> showLoggedOut = (res) =>
                     {
                         PluginUpperMenu.Login_ID.Visible = false;
                         PluginUpperMenu.LogOut.Text = "로그인";
-                        CommonMenu.OnResponse(resObj);
+                        CommonMenu.OnResponse(res);
+                    };
+                    if (this.InvokeRequired)
+                    {
+                        this.Invoke(showLoggedOut, resObj);
+                    }
+                    else
+                    {
+                        showLoggedOut(resObj);
                     }
                     
                     break;
